@@ -45,7 +45,7 @@ internal static class GoDaddyFailures
             DomainNotAvailableCode => GoDaddyFailure.DomainUnavailable,
             InvalidBodyCode => error.FieldPaths.Any(path => path.StartsWith(ContactPath, StringComparison.Ordinal))
                 ? GoDaddyFailure.ContactInvalid
-                : GoDaddyFailure.Refused,
+                : GoDaddyFailure.InvalidRequest,
             _ => null,
         };
     }
