@@ -61,7 +61,7 @@ internal static class GoDaddyStatusReports
         return test.Outcome switch
         {
             PanelConnectionOutcome.Connected => Connected(connection),
-            PanelConnectionOutcome.NotConfigured =>
+            PanelConnectionOutcome.InvalidSettings =>
                 new PluginStatusReport(PluginHealth.Error, NotConfigured),
             PanelConnectionOutcome.AccessDenied =>
                 new PluginStatusReport(PluginHealth.Error, AccessDenied),

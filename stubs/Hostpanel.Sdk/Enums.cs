@@ -30,7 +30,6 @@ public enum PanelConnectionOutcome
 {
     Connected,
     InvalidSettings,
-    NotConfigured,
     AccessDenied,
     CouldNotConnect,
 }
