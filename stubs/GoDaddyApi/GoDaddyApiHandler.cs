@@ -271,7 +271,7 @@ public sealed class GoDaddyApiHandler : HttpMessageHandler
     {
         foreach (JsonNode? record in records)
         {
-            held.Records.Add(WithTtl(record!.DeepClone().AsObject()));
+            held.Records.Add(Stored(record!.DeepClone().AsObject()));
         }
 
         return (HttpStatusCode.OK, null);
@@ -286,7 +286,7 @@ public sealed class GoDaddyApiHandler : HttpMessageHandler
             JsonObject record = item!.DeepClone().AsObject();
             record["type"] = type;
             record["name"] = host;
-            held.Records.Add(WithTtl(record));
+            held.Records.Add(Stored(record));
         }
 
         return (HttpStatusCode.OK, null);
@@ -339,8 +339,10 @@ public sealed class GoDaddyApiHandler : HttpMessageHandler
 
     private static bool IsBlank(JsonNode? node) => string.IsNullOrWhiteSpace((string?)node);
 
-    private static JsonObject WithTtl(JsonObject record)
+    /// <summary>The record as the zone keeps it: its name in lower case, as DNS names know no case, and a TTL.</summary>
+    private static JsonObject Stored(JsonObject record)
     {
+        record["name"] = ((string?)record["name"])?.ToLowerInvariant();
         record["ttl"] ??= DefaultTtl;
         return record;
     }
