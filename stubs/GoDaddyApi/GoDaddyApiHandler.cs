@@ -127,7 +127,7 @@ public sealed class GoDaddyApiHandler : HttpMessageHandler
     {
         IEnumerable<JsonNode> agreements = AgreementKeys(query["tlds"], query["privacy"] == "true",
                 query["forTransfer"] == "true")
-            .Select(key => new JsonObject { ["agreementKey"] = key, ["title"] = key });
+            .Select(key => new JsonObject { ["agreementKey"] = key });
         return Ok(new JsonArray([.. agreements]));
     }
 
@@ -310,7 +310,7 @@ public sealed class GoDaddyApiHandler : HttpMessageHandler
             : Error(HttpStatusCode.NotFound, "NOT_FOUND", $"{name} is not held by this account.");
 
     private (HttpStatusCode, JsonNode?) Ordered() =>
-        Ok(new JsonObject { ["orderId"] = ++_lastOrder, ["itemCount"] = 1 });
+        Ok(new JsonObject { ["orderId"] = ++_lastOrder });
 
     /// <summary>The agreements a registration or a transfer under the TLD calls for, and privacy's when asked.</summary>
     private static string[] AgreementKeys(string tld, bool privacy, bool forTransfer)
