@@ -54,12 +54,14 @@ public sealed class JobTests
     [Fact]
     public async Task RegisterBuysTheDomainOnceAndAnswersAlreadyDoneAfter()
     {
-        var first = await _plugin.RegisterAsync(Order(), default);
+        var first = await _plugin.RegisterAsync(Order(contact: Ada with { Organization = " ", Country = "gb" }), default);
         var again = await _plugin.RegisterAsync(Order(), default);
 
         Assert.Equal(ResultOutcome.Done, first.Outcome);
         Assert.Equal(ResultOutcome.AlreadyDone, again.Outcome);
         Assert.Equal("example.com", again.Value!.DomainName);
+        // The contact is sent as GoDaddy reads it: no blank organization, the country upper-case.
+        Assert.Equal(Ada, (await _plugin.GetContactAsync(At(), default)).Value);
         var listed = new RegistrarNameserversContext(Connection, DomainOf(), ["ns2.example.net", "ns1.example.net"]);
         Assert.Equal(ResultOutcome.AlreadyDone, (await _plugin.SetNameserversAsync(listed, default)).Outcome);
     }
@@ -67,13 +69,14 @@ public sealed class JobTests
     [Fact]
     public async Task TransferStartsWithTheCodeAndTheDomainShowsPending()
     {
-        var context = new RegistrarTransferContext(Connection, "moved.com", " EPP-123 ", 1, Ada,
+        var context = new RegistrarTransferContext(Connection, "moved.com", " EPP-123 ", 1, Ada with { Country = "gb" },
             new RegistrarRoleContacts(), false, null, NoAttributes);
 
         await Succeeds(_plugin.TransferAsync(context, default));
 
         var state = await _plugin.CheckDomainActiveAsync(At("moved.com"), default);
         Assert.True(state.Value!.Pending);
+        Assert.Equal(Ada, (await _plugin.GetContactAsync(At("moved.com"), default)).Value);
     }
 
     [Fact]

@@ -122,7 +122,7 @@ internal sealed class GoDaddyOrderOperations
             context.WhoisPrivacy,
             context.AutoRenew,
             nameservers,
-            contacts,
+            contacts.Normalized(),
             witness.Value.Keyed(keys.Value));
 
         var answer = await _api.PurchaseAsync(connection, purchase, ct).ConfigureAwait(false);
@@ -197,7 +197,7 @@ internal sealed class GoDaddyOrderOperations
             context.EppCode.Trim(),
             context.Years,
             context.WhoisPrivacy,
-            contacts,
+            contacts.Normalized(),
             witness.Value.Keyed(keys.Value));
 
         var answer = await _api.TransferInAsync(connection, transfer, ct).ConfigureAwait(false);
