@@ -39,7 +39,7 @@ internal sealed class GoDaddyAccountOperations
         {
             // A one-row domain listing is the smallest read that needs working credentials, so a
             // successful reply proves that the account can be reached.
-            var reply = await _api.ListDomainsAsync(connection, null, 1, ct);
+            var reply = await _api.ListDomainsAsync(connection, null, GoDaddyLimits.ConnectionProbeSize, ct);
             // AccessDenied is the only failure kept distinct. Every other failure is reported as
             // CouldNotConnect.
             return reply.Failure is null

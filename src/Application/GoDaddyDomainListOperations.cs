@@ -36,8 +36,7 @@ internal sealed class GoDaddyDomainListOperations
                 RegistrarRefusalReason.CouldNotBeEncoded);
         }
 
-        const int pageSize = 100;
-        var reply = await _api.ListDomainsAsync(connection, marker, pageSize, ct);
+        var reply = await _api.ListDomainsAsync(connection, marker, GoDaddyLimits.DomainPageSize, ct);
 
         if (reply.Failure is { } failure)
         {
@@ -59,7 +58,7 @@ internal sealed class GoDaddyDomainListOperations
         // The cursor comes from the raw rows, not the filtered list. With 100 rows, the 100th name
         // becomes the cursor, even if that row was filtered out. With 37 rows, the cursor is null
         // and listing ends.
-        string? next = rows.Count < pageSize ? null : rows[^1].Name.Name;
+        string? next = rows.Count < GoDaddyLimits.DomainPageSize ? null : rows[^1].Name.Name;
         return ValueResult<RegistrarDomainPage, RegistrarRefusalReason>.Done(
             new RegistrarDomainPage(domains, next));
     }

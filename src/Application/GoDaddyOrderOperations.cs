@@ -83,7 +83,7 @@ internal sealed class GoDaddyOrderOperations
 
         // Terms outside 1 to 10 years, such as 0 or 11, have no reason of their own and are
         // refused as ProviderProblem.
-        if (context.Years is < 1 or > 10)
+        if (context.Years is < GoDaddyLimits.MinYears or > GoDaddyLimits.MaxYears)
         {
             return Refused(RegistrarRefusalReason.ProviderProblem);
         }
@@ -162,7 +162,7 @@ internal sealed class GoDaddyOrderOperations
             return Refused(RegistrarRefusalReason.InvalidDomainName);
         }
 
-        if (context.Years is < 1 or > 10)
+        if (context.Years is < GoDaddyLimits.MinYears or > GoDaddyLimits.MaxYears)
         {
             return Refused(RegistrarRefusalReason.ProviderProblem);
         }
@@ -213,7 +213,7 @@ internal sealed class GoDaddyOrderOperations
         CancellationToken ct)
     {
         // The term is checked before the domain is read, so a bad term costs no API call.
-        if (context.Years is < 1 or > 10)
+        if (context.Years is < GoDaddyLimits.MinYears or > GoDaddyLimits.MaxYears)
         {
             return Refused(RegistrarRefusalReason.ProviderProblem);
         }

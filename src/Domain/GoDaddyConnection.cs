@@ -36,7 +36,7 @@ internal sealed record GoDaddyConnection(string Key, string Secret, string? Cons
     /// A credential element in the shape GoDaddy issues — an ASCII letter, a digit, a dash or an
     /// underscore; checked before it is set as a header.
     /// </summary>
-    private static bool IsCredential(string text) => text.Length is >= 1 and <= 128
+    private static bool IsCredential(string text) => text.Length is >= GoDaddyLimits.MinLength and <= GoDaddyLimits.MaxCredentialLength
         && text.All(static character => char.IsAsciiLetterOrDigit(character) || character is '-' or '_');
 
     /// <summary>

@@ -18,7 +18,7 @@ internal static class GoDaddyHostName
     {
         // Bounds are 1 to 63 characters, so the empty label that "a..b" splits into is refused
         // here.
-        if (label.Length is < 1 or > GoDaddyLimits.MaxLabelLength) return false;
+        if (label.Length is < GoDaddyLimits.MinLength or > GoDaddyLimits.MaxLabelLength) return false;
         if (label[0] == '-' || label[label.Length - 1] == '-') return false;
 
         return label.All(character => char.IsAsciiLetterOrDigit(character) || character == '-');
@@ -70,7 +70,7 @@ internal static class GoDaddyHostName
     private static bool IsRecordLabel(string label)
     {
         if (label == Wildcard) return true;
-        if (label.Length is < 1 or > GoDaddyLimits.MaxLabelLength) return false;
+        if (label.Length is < GoDaddyLimits.MinLength or > GoDaddyLimits.MaxLabelLength) return false;
 
         return label.All(character => char.IsAsciiLetterOrDigit(character) || character is '-' or '_');
     }

@@ -21,7 +21,6 @@ internal sealed class GoDaddyHttp
     private const string AuthorizationScheme = "sso-key";
     private const string JsonMediaType       = "application/json";
     private const string RequestIdHeader     = "X-Request-Id";
-    private const int    MaxResponseBytes    = 4 * 1024 * 1024;
 
     private readonly IPanelTransport  _transport;
     private readonly PluginHttp       _http;
@@ -77,7 +76,7 @@ internal sealed class GoDaddyHttp
             // The read gets only what the send left: with a 30 s deadline and 28 s spent sending,
             // 2 s remain.
             var bytes = await _http.ReadBoundedAsync(
-                response, MaxResponseBytes, Remaining(started), ct);
+                response, GoDaddyLimits.MaxResponseBytes, Remaining(started), ct);
 
             // Decoded as UTF-8 whatever charset the reply declares.
             return new GoDaddyHttpReply(response.StatusCode, System.Text.Encoding.UTF8.GetString(bytes));
