@@ -111,9 +111,8 @@ internal sealed class GoDaddyDnsOperations
         if (sameSet)
         {
             var remaining = GoDaddyDnsRecords.Replace(updatedLoad.Value, context.Current, context.Updated);
-            var sameReply = await _api.ReplaceRecordsAsync(updatedLoad.Connection, updatedLoad.Name,
-                context.Updated, remaining, ct);
-            return Answer(sameReply);
+            return Answer(await _api.ReplaceRecordsAsync(updatedLoad.Connection, updatedLoad.Name,
+                context.Updated, remaining, ct));
         }
 
         // Across sets, the new record is added before the old one is removed. A failed add
@@ -129,8 +128,7 @@ internal sealed class GoDaddyDnsOperations
             }
         }
 
-        var removed = await RemoveAsync(currentLoad, context.Current, ct);
-        return Answer(removed);
+        return Answer(await RemoveAsync(currentLoad, context.Current, ct));
     }
 
     public async Task<OperationResult<RegistrarRefusalReason>> DeleteDnsRecordAsync(
@@ -169,10 +167,9 @@ internal sealed class GoDaddyDnsOperations
         var remaining = GoDaddyDnsRecords.Without(set.Value, record);
         // Removing the last record deletes the whole set. Otherwise the remaining records are
         // written back in place of it.
-        Domain.GoDaddyReply reply = remaining.Count == 0
+        return remaining.Count == 0
             ? await _api.DeleteRecordsAsync(set.Connection, set.Name, record, ct)
             : await _api.ReplaceRecordsAsync(set.Connection, set.Name, record, remaining, ct);
-        return reply;
     }
 
     /// <summary>
