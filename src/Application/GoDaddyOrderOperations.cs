@@ -111,9 +111,9 @@ internal sealed class GoDaddyOrderOperations
         // The acceptance takes the agreement keys answered for the domain's TLD.
         var keys = await _api.GetAgreementKeysAsync(connection, name.Tld, context.WhoisPrivacy, false, ct)
             .ConfigureAwait(false);
-        if (keys.Failure is { } consentRole)
+        if (keys.Failure is { } keysFailure)
         {
-            return GoDaddyOutcomes.Refused<RegistrarOrder>(consentRole, RegistrarRefusalReason.ProviderProblem);
+            return GoDaddyOutcomes.Refused<RegistrarOrder>(keysFailure, RegistrarRefusalReason.ProviderProblem);
         }
 
         var purchase = new GoDaddyPurchase(
@@ -187,9 +187,9 @@ internal sealed class GoDaddyOrderOperations
 
         var keys = await _api.GetAgreementKeysAsync(connection, name.Tld, context.WhoisPrivacy, true, ct)
             .ConfigureAwait(false);
-        if (keys.Failure is { } consentRole)
+        if (keys.Failure is { } keysFailure)
         {
-            return GoDaddyOutcomes.Refused<RegistrarOrder>(consentRole, RegistrarRefusalReason.ProviderProblem);
+            return GoDaddyOutcomes.Refused<RegistrarOrder>(keysFailure, RegistrarRefusalReason.ProviderProblem);
         }
 
         var transfer = new GoDaddyTransfer(
@@ -244,8 +244,8 @@ internal sealed class GoDaddyOrderOperations
         // both are set here.
         var reply = await _api.RenewAsync(loaded.Connection, loaded.Name, context.Years, ct).ConfigureAwait(false);
         // The renewal reply's value is not read, so the new expiry is left null.
-        return reply.Failure is { } gone
-            ? GoDaddyOutcomes.ValueFailure<RegistrarOrder>(gone, RegistrarRefusalReason.ProviderProblem)
+        return reply.Failure is { } failure
+            ? GoDaddyOutcomes.ValueFailure<RegistrarOrder>(failure, RegistrarRefusalReason.ProviderProblem)
             : ValueResult<RegistrarOrder, RegistrarRefusalReason>.Done(
                 new RegistrarOrder(loaded.Name.Name, null, false));
     }

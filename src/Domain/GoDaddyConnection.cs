@@ -42,7 +42,7 @@ internal sealed record GoDaddyConnection(string Key, string Secret, string? Cons
     /// <summary>
     /// The host to send to, normalized to <see cref="Uri.UriSchemeHttps"/> with a trailing slash, for
     /// the environment's official host or an operator-supplied HTTPS origin that is an exact official
-    /// host. Any URL part GoDaddyClient appends by relative resolution must be empty; otherwise connection
+    /// host. Any URL part GoDaddyHttp appends by relative resolution must be empty; otherwise connection
     /// test would succeed while that client fails before sending credentials.
     /// </summary>
     private static Uri? ResolveBase(string? apiUrl, GoDaddyEnvironment environment)

@@ -24,7 +24,7 @@ internal enum GoDaddyDomainStatus
 }
 
 /// <summary>
-/// The domain-level failures, mapped from GoDaddy error codes by <see cref="GoDaddyFailureMapper" />.
+/// The domain-level failures, mapped from GoDaddy error codes by <see cref="Infrastructure.Mapping.GoDaddyFailures" />.
 /// These carry domain meaning beyond the transient kinds.
 /// </summary>
 internal enum GoDaddyFailure
